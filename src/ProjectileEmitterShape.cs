@@ -27,6 +27,8 @@ public class ProjectileEmitterShape : MonoBehaviour
             }
 
             Bullet bullet = Instantiate(_shapeTemplates[i], null);
+            // The copy of an inactive template is inactive too.
+            bullet.gameObject.SetActive(true);
 
             // Each template's local offset is turned by the emitter's rotation. At 90 degrees, an
             // offset of (1,0) lands at (0,1) from position.

@@ -98,6 +98,15 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool held) => Input.buttons[button] = held;
         public static void SetMousePosition(Vector3 position) => Input.mousePosition = position;
 
+        /// <summary>Takes a built tree out of the scene: it is never woken, updated, collided or found.</summary>
+        public static GameObject MakePrefab(GameObject go)
+        {
+            foreach (GameObject g in Tree(go))
+                g.isPrefab = true;
+            roots.Remove(go);
+            return go;
+        }
+
         internal static void Build(Action builder)
         {
             int first = roots.Count;
