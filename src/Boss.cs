@@ -198,12 +198,12 @@ public class Boss : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks from [min, max) skipping except by moving hits at or past it up one and wrapping, e.g.
-    /// max 3, except 1: 0 stays 0, 1 becomes 2, 2 wraps to 0.
+    /// Picks from [min, max - 1) skipping except by moving hits at or past it up one, e.g. max 3,
+    /// except 1: 0 stays 0, 1 becomes 2.
     /// </summary>
     private int RandomExcept(int min, int max, int except)
     {
-        int random = UnityEngine.Random.Range(min, max);
+        int random = UnityEngine.Random.Range(min, max - 1);
 
         if(random >= except)
             random = (random + 1) % max;

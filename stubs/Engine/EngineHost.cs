@@ -321,7 +321,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!f.IsNotSerialized)
+                    if (!f.IsDefined(typeof(NonSerializedAttribute)))
                         yield return f;
                 }
             }
@@ -360,7 +360,7 @@ namespace UnityEngine
                     return newDictionary;
             }
             Type type = value.GetType();
-            if (!type.IsClass || type == typeof(string) || !type.IsSerializable || typeof(Delegate).IsAssignableFrom(type))
+            if (!type.IsClass || type == typeof(string) || !type.IsDefined(typeof(SerializableAttribute), false) || typeof(Delegate).IsAssignableFrom(type))
                 return value;
             object made = RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(value, made, map);
@@ -386,7 +386,7 @@ namespace UnityEngine
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)
                     || typeof(Events.UnityEventBase).IsAssignableFrom(type))
                     made = Activator.CreateInstance(type);
-                else if (type.IsClass && type.IsSerializable && type != typeof(string) && !typeof(Object).IsAssignableFrom(type))
+                else if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type != typeof(string) && !typeof(Object).IsAssignableFrom(type))
                 {
                     made = RuntimeHelpers.GetUninitializedObject(type);
                     FillSerializedFields(made, depth + 1);
