@@ -72,6 +72,7 @@ public static class Program
         Animator[] doors = Object.FindObjectsOfType<RoomDoor>().Select(d => d.GetComponent<Animator>()).ToArray();
         Animator[] chests = Object.FindObjectsOfType<Chest>(true).Select(c => c.GetComponent<Animator>()).ToArray();
         Boss boss = Object.FindObjectsOfType<Boss>().FirstOrDefault();
+        Vector3[] enemies = Object.FindObjectsOfType<EnemyMovement>().Select(e => e.transform.position).ToArray();
         return string.Join(" ",
             $"scene={EngineHost.ActiveScene}",
             $"time={Time.time:F2}",
@@ -82,7 +83,7 @@ public static class Program
             $"rolls={Object.FindObjectsOfType<PlayerRollCount>().First().GetComponent<TextMeshProUGUI>().text}",
             $"panels={(panels.Length == 0 ? "none" : string.Join(",", panels))}",
             $"transition={(Object.FindObjectsOfType<TransitionScreen>().First().IsVisible ? "shown" : "hidden")}",
-            $"enemies={Object.FindObjectsOfType<EnemyMovement>().Length}",
+            $"enemies={enemies.Length}{string.Concat(enemies.Select((e, i) => $"{(i == 0 ? ":" : ";")}{e.x:F1},{e.y:F1}"))}",
             $"bullets={Object.FindObjectsOfType<Bullet>().Length}",
             $"doors={doors.Count(d => d.GetBool("IsOpened"))}/{doors.Length}open",
             $"chests={chests.Count(c => c.GetBool("Open"))}/{chests.Length}opened",
