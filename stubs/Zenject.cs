@@ -42,8 +42,6 @@ namespace Zenject
             return _parent != null ? _parent.Resolve(type) : throw new ZenjectException($"Unable to resolve {type.Name}");
         }
 
-        public T Resolve<T>() => (T)Resolve(typeof(T));
-
         /// <summary>Fills the [Inject] fields of any access, through base classes.</summary>
         public void Inject(object target)
         {

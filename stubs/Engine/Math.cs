@@ -56,7 +56,6 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
@@ -99,7 +98,6 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
@@ -116,7 +114,6 @@ namespace UnityEngine
 
         private Quaternion(float angle) => _angle = angle;
 
-        public static Quaternion identity => new Quaternion(0);
         public static Quaternion Euler(float x, float y, float z) => new Quaternion(z);
         public Vector3 eulerAngles => new Vector3(0, 0, Mathf.Repeat(_angle, 360));
 
@@ -126,8 +123,6 @@ namespace UnityEngine
             float cos = (float)Math.Cos(radians), sin = (float)Math.Sin(radians);
             return new Vector3(point.x * cos - point.y * sin, point.x * sin + point.y * cos, point.z);
         }
-
-        public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(a._angle + b._angle);
     }
 
     public static class Mathf

@@ -115,15 +115,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in components)
-                if (c is T t && !c.destroyed)
-                    list.Add(t);
-            return list.ToArray();
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
@@ -154,11 +145,7 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
         public float localAngle;
 
-        public Transform parent
-        {
-            get => parentTransform;
-            set => SetParent(value);
-        }
+        public Transform parent => parentTransform;
 
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
@@ -260,8 +247,6 @@ namespace UnityEngine
             if (routine != null)
                 routine.done = true;
         }
-
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(c => c.owner == this);
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {

@@ -78,9 +78,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public GameObject gameObject => collider.gameObject;
-        public Rigidbody2D rigidbody => collider.attachedRigidbody;
     }
 
     public struct RaycastHit2D
@@ -88,7 +85,6 @@ namespace UnityEngine
         public Vector2 point;
         public float distance;
         public Collider2D collider;
-        public Transform transform => collider != null ? collider.transform : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -143,8 +139,8 @@ namespace UnityEngine
                     }
                     else
                     {
-                        EngineHost.SendToObject(a.gameObject, "OnCollisionEnter2D", new Collision2D { collider = b, otherCollider = a });
-                        EngineHost.SendToObject(b.gameObject, "OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b });
+                        EngineHost.SendToObject(a.gameObject, "OnCollisionEnter2D", new Collision2D { collider = b });
+                        EngineHost.SendToObject(b.gameObject, "OnCollisionEnter2D", new Collision2D { collider = a });
                     }
                 }
             }

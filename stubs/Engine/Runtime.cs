@@ -64,7 +64,6 @@ namespace UnityEngine
             Values.TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
         public static void SetInt(string key, int value) => Values[key] = value.ToString(CultureInfo.InvariantCulture);
         public static void SetFloat(string key, float value) => Values[key] = value.ToString("R", CultureInfo.InvariantCulture);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
 
@@ -127,18 +126,13 @@ namespace UnityEngine
             Vector3 offset = position - transform.position;
             return new Vector3(Screen.width / 2f + offset.x * PixelsPerUnit, Screen.height / 2f + offset.y * PixelsPerUnit, offset.z);
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) => transform.position + new Vector3(
-            (position.x - Screen.width / 2f) / PixelsPerUnit, (position.y - Screen.height / 2f) / PixelsPerUnit, position.z);
     }
 
     public class LineRenderer : Behaviour
     {
         private Vector3[] _positions = new Vector3[2];
 
-        public int positionCount => _positions.Length;
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-        public Vector3 GetPosition(int index) => _positions[index];
     }
 
     public class AsyncOperation : YieldInstruction
