@@ -134,7 +134,7 @@ namespace Zenject
         {
             Container = new DiContainer(ProjectContext.Instance?.Container);
             Installers.ForEach(i => i.Install(Container));
-            foreach (GameObject root in Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null && !t.gameObject.Root.kept).Select(t => t.gameObject))
+            foreach (GameObject root in EngineHost.roots.Where(r => !r.kept).ToArray())
                 Container.InjectTree(root);
         }
     }

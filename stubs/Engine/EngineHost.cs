@@ -216,12 +216,10 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                ExceptionDispatchInfoThrow(e.InnerException);
+                // The script's own exception, not the reflection wrapper.
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
             }
         }
-
-        private static void ExceptionDispatchInfoThrow(Exception e) =>
-            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
 
         internal static void SendToObject(GameObject go, string message, object argument)
         {
