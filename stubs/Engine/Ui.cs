@@ -50,7 +50,7 @@ namespace UnityEngine.UI
         public float fillAmount = 1;
         public bool raycastTarget = true;
 
-        /// <summary>The alpha the last cross-fade heads for (read by the host).</summary>
+        /// <summary>The alpha the last cross-fade heads for.</summary>
         public float targetAlpha { get; private set; } = 1;
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => targetAlpha = alpha;
