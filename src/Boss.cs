@@ -84,9 +84,9 @@ public class Boss : MonoBehaviour
     {
         _isDead = true;
 
-        // StopCoroutine needs a running action here; it runs while _actionCoroutine is still set,
-        // during the spawn delay or an attack.
-        StopCoroutine(_actionCoroutine);
+        // Between two attacks no action runs, and StopCoroutine refuses null.
+        if (_actionCoroutine != null)
+            StopCoroutine(_actionCoroutine);
         _actionCoroutine = null;
 
         _animator.SetTrigger(_die);

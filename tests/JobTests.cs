@@ -196,7 +196,14 @@ public class JobTests : GameTest
         Assert.Equal(3, attacks.Distinct().Count());
         Assert.All(attacks.Skip(1).Zip(attacks), p => Assert.NotEqual(p.First, p.Second));
 
-        Do("aim 0 4", "fire on", "wait 8");
+        Boss boss = One<Boss>();
+        Do("aim 0 4", "fire on", "wait 2", "fire off", "wait 1");
+        Assert.InRange(boss.GetComponent<Health>().Current, 1, 199);
+        // Killed between two attacks, while no action runs.
+        while (Field(boss, "_actionCoroutine") != null)
+            Do("wait 0.02");
+        boss.GetComponent<Health>().Damage(new Damage(1000), null);
+        Do("wait 8");
         Assert.Empty(All<Boss>());
         Assert.Equal("Main Camera", Program.ActiveCamera().name);
         Assert.True(Shown(One<WinPanel>()));

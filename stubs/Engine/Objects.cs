@@ -242,10 +242,12 @@ namespace UnityEngine
             return coroutine;
         }
 
+        /// <summary>Throws on null, as the engine does.</summary>
         public void StopCoroutine(Coroutine routine)
         {
-            if (routine != null)
-                routine.done = true;
+            if (routine == null)
+                throw new NullReferenceException("routine is null");
+            routine.done = true;
         }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
