@@ -41,7 +41,7 @@ public class Laser : MonoBehaviour
         bool queriesState = Physics2D.queriesStartInColliders;
         Physics2D.queriesStartInColliders = false;
 
-        RaycastHit2D hit = Physics2D.Raycast(start, direction, _maxDistance, _playerLayer);
+        RaycastHit2D hit = Physics2D.Raycast(start, direction, _maxDistance, ~(1 << _playerLayer));
 
         Physics2D.queriesStartInColliders = queriesState;
 
@@ -63,7 +63,7 @@ public class Laser : MonoBehaviour
 
         // While a hit is waiting out its delay no new damage starts, so the player takes at most
         // one hit per _damageDelay.
-        if (_damageCoroutine == null && Physics2D.Raycast(start, direction, _maxDistance, ~_playerLayer))
+        if (_damageCoroutine == null && Physics2D.Raycast(start, direction, _maxDistance, 1 << _playerLayer))
             _damageCoroutine = StartCoroutine(DamagePlayer());
     }
 
@@ -82,7 +82,7 @@ public class Laser : MonoBehaviour
         bool queriesState = Physics2D.queriesStartInColliders;
         Physics2D.queriesStartInColliders = false;
 
-        RaycastHit2D hitPoint = Physics2D.Raycast(transform.position, direction, _maxDistance, _playerLayer);
+        RaycastHit2D hitPoint = Physics2D.Raycast(transform.position, direction, _maxDistance, ~(1 << _playerLayer));
 
         Physics2D.queriesStartInColliders = queriesState;
 

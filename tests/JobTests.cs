@@ -176,11 +176,22 @@ public class JobTests : GameTest
     public void Boss_HandsOverTheCameraAttacksInTurnAndDeathClearsTheRoomAndShowsTheWin()
     {
         One<SceneManager>().LoadLevel(Scenes.Boss);
-        Do("wait 1.2", "move 0 1", "wait 0.6", "move 0 0", "wait 1.5");
-        Assert.Equal("Boss Camera", Program.ActiveCamera().name);
-
+        Do("wait 1.2", "move 0 1", "wait 0.6", "move 0 0");
         var hits = new List<float>();
         Player.Health.DamageOverrider = d => { hits.Add(d); return 0; };
+
+        // With the upper wall on a layer of its own the beam ends on it and hurts only a player in its way.
+        All<BoxCollider2D>().Single(b => b.transform.position.y == 8.5f).gameObject.layer = 6;
+        Laser laser = One<Laser>();
+        laser.UpdateLaser(laser.transform.position, Vector2.up);
+        Assert.Equal(8, ((Transform)Field(laser, "_end")).position.y, 2);
+        Assert.Empty(hits);
+        laser.UpdateLaser(laser.transform.position, new Vector2(0, -1));
+        Assert.Equal(new[] { 20f }, hits);
+        laser.Disable();
+
+        Do("wait 1.5");
+        Assert.Equal("Boss Camera", Program.ActiveCamera().name);
         var attacks = new List<string>();
         Animator animator = One<Boss>().GetComponent<Animator>();
         for (int i = 0; i < 1000; i++)
