@@ -129,7 +129,7 @@ public class PlayerMovement : MonoBehaviour
 
     private void StartRoll()
     {
-        if (_rollCoroutine != null)
+        if (_rollCoroutine != null || !_isInputEnabled)
             return;
 
         // A roll costs a charge; without one nothing happens.
@@ -149,6 +149,8 @@ public class PlayerMovement : MonoBehaviour
 
     private void RollMovement()
     {
+        // A roll from standstill finds the body frozen by Move, so it is let go first.
+        _rigidbody.constraints = RigidbodyConstraints2D.FreezeRotation;
         _rigidbody.velocity = _lastMoveDirection * _rollSpeed;
     }
 

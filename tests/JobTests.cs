@@ -33,6 +33,17 @@ public class JobTests : GameTest
         Do("wait 0.3");
         Player.Health.Damage(new Damage(30), null);
         Assert.Equal(70, Player.Health.Current);
+
+        // From a standstill the roll still moves; with input off it costs nothing.
+        Player.Inventory.AddDodge();
+        Player.Inventory.AddDodge();
+        Do("move 0 0", "wait 0.1");
+        float x = PlayerAt.x;
+        Do("roll", "wait 0.1");
+        Assert.InRange(PlayerAt.x - x, 0.9f, 1.3f);
+        Player.Movement.Disable();
+        Do("wait 0.3", "roll", "wait 0.1");
+        Assert.Equal(1, Player.Inventory.DodgeCount);
     }
 
     [Fact]
