@@ -123,9 +123,10 @@ public class EnemyMovement : MonoBehaviour
     private void OnDie()
     {
         _animator.SetTrigger(_dieParameter);
-        // Both scripts are disabled so a dying enemy neither attacks nor moves during the destroy
-        // delay.
+        // Both scripts are disabled and a running attack is stopped, so a dying enemy neither
+        // attacks nor moves during the destroy delay.
         _enemyCombat.enabled = false;
+        _enemyCombat.StopAllCoroutines();
         enabled = false;
         _rigidbody2D.velocity = Vector2.zero;
         Destroy(gameObject, _deathDestroyDelay);

@@ -169,7 +169,10 @@ public class JobTests : GameTest
         Do("wait 0.35");
         Bullet aimed = All<Bullet>().Single(b => Field(b, "_owner") == (object)focus.GetComponent<Health>());
         Assert.Equal(((Vector2)PlayerAt - (Vector2)aimed.transform.position).normalized.y, aimed.transform.right.y, 1);
-        Object.Destroy(focus.gameObject);
+        // Dying mid-attack ends the attack: no more bullets during the destroy delay.
+        focus.GetComponent<Health>().Damage(new Damage(1000), null);
+        Do("wait 0.4");
+        Assert.Single(All<Bullet>(), b => Field(b, "_owner") == (object)focus.GetComponent<Health>());
 
         var random = SpawnEnemy<EnemyRandomCombat>(new Vector2(-3, 1));
         Do("wait 0.35");

@@ -250,6 +250,8 @@ namespace UnityEngine
             routine.done = true;
         }
 
+        public void StopAllCoroutines() => EngineHost.StopCoroutines(c => c.owner == this);
+
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             var method = EngineHost.FindMethod(GetType(), methodName);
