@@ -62,7 +62,7 @@ public class PlayerCamera : MonoBehaviour
         float bossDefaultSize = _camera.orthographicSize;
 
         while (Vector2.Distance(target.transform.position, transform.position) > 0.1f
-            && Mathf.Abs(target.orthographicSize - _camera.orthographicSize) > 0.1f)
+            || Mathf.Abs(target.orthographicSize - _camera.orthographicSize) > 0.1f)
         {
             transform.position = Vector2.SmoothDamp(transform.position, target.transform.position, ref _currentVelocity, _smoothTime);
             transform.position += Vector3.forward * -10;
@@ -92,7 +92,7 @@ public class PlayerCamera : MonoBehaviour
         yield return new WaitForSeconds(delay);
 
         while (Vector2.Distance(from.transform.position, transform.position) > 0.1f
-            && Mathf.Abs(from.orthographicSize - _camera.orthographicSize) > 0.1f)
+            || Mathf.Abs(from.orthographicSize - _camera.orthographicSize) > 0.1f)
         {
             // Now the boss camera glides toward the main one and the main camera stays still.
             from.transform.position = Vector2.SmoothDamp(from.transform.position, transform.position, ref _currentVelocity, _smoothTime);

@@ -204,8 +204,10 @@ public class JobTests : GameTest
         Assert.Equal(new[] { 20f }, hits);
         laser.Disable();
 
+        // The hand-over glides position and size together before the boss camera takes the view.
         Do("wait 1.5");
-        Assert.Equal("Boss Camera", Program.ActiveCamera().name);
+        Assert.Equal("Main Camera", Program.ActiveCamera().name);
+        Assert.InRange(Program.ActiveCamera().orthographicSize, 7, 9);
         var attacks = new List<string>();
         Animator animator = One<Boss>().GetComponent<Animator>();
         for (int i = 0; i < 1000; i++)
@@ -217,6 +219,7 @@ public class JobTests : GameTest
                 animator.ResetTrigger(attack);
             }
         }
+        Assert.Equal("Boss Camera", Program.ActiveCamera().name);
         Assert.Superset(new HashSet<float> { 10, 15, 20 }, hits.ToHashSet());
         Assert.Equal(3, attacks.Distinct().Count());
         Assert.All(attacks.Skip(1).Zip(attacks), p => Assert.NotEqual(p.First, p.Second));
@@ -228,7 +231,11 @@ public class JobTests : GameTest
         while (Field(boss, "_actionCoroutine") != null)
             Do("wait 0.02");
         boss.GetComponent<Health>().Damage(new Damage(1000), null);
-        Do("wait 8");
+        // After the delay the boss camera glides back to the main one's size, then hides.
+        Do("wait 2");
+        Assert.Equal("Boss Camera", Program.ActiveCamera().name);
+        Assert.InRange(Program.ActiveCamera().orthographicSize, 5.5f, 8.5f);
+        Do("wait 6");
         Assert.Empty(All<Boss>());
         Assert.Equal("Main Camera", Program.ActiveCamera().name);
         Assert.True(Shown(One<WinPanel>()));
