@@ -88,6 +88,8 @@ public class Boss : MonoBehaviour
         if (_actionCoroutine != null)
             StopCoroutine(_actionCoroutine);
         _actionCoroutine = null;
+        // A sweep stopped here never reaches its own Disable.
+        _laser.Disable();
 
         _animator.SetTrigger(_die);
         Destroy(gameObject, _destroyDelay);
