@@ -170,7 +170,7 @@ public class JobTests : GameTest
         Bullet aimed = All<Bullet>().Single(b => Field(b, "_owner") == (object)focus.GetComponent<Health>());
         Assert.Equal(((Vector2)PlayerAt - (Vector2)aimed.transform.position).normalized.y, aimed.transform.right.y, 1);
         // Dying mid-attack ends the attack: no more bullets during the destroy delay.
-        focus.GetComponent<Health>().Damage(new Damage(1000), null);
+        KillEnemies();
         Do("wait 0.4");
         Assert.Single(All<Bullet>(), b => Field(b, "_owner") == (object)focus.GetComponent<Health>());
 
