@@ -59,7 +59,7 @@ public class PlayerCamera : MonoBehaviour
     private IEnumerator SwitchCoroutine(Camera target)
     {
         // The size is saved so the main camera goes back to it after zooming toward the target.
-        float bossDefaultSize = _camera.orthographicSize;
+        float mainDefaultSize = _camera.orthographicSize;
 
         while (Vector2.Distance(target.transform.position, transform.position) > 0.1f
             || Mathf.Abs(target.orthographicSize - _camera.orthographicSize) > 0.1f)
@@ -76,7 +76,7 @@ public class PlayerCamera : MonoBehaviour
 
         // Cleared before this object is deactivated, because deactivation stops the coroutine.
         _switchCoroutine = null;
-        _camera.orthographicSize = bossDefaultSize;
+        _camera.orthographicSize = mainDefaultSize;
         transform.position = target.transform.position;
         gameObject.SetActive(false);
         target.gameObject.SetActive(true);
