@@ -30,9 +30,9 @@ public class EnemyGridBuilder : MonoBehaviour
 
                         // Walks down from the node, counting walkable cells until a blocked one;
                         // the result is only within _maxJumpDistance for nodes near ground.
-                        for(int pp = i; pp >= i - (int)(_maxJumpDistance / gg.nodeSize); pp--)
+                        for(int row = i; row >= i - (int)(_maxJumpDistance / gg.nodeSize); row--)
                         {
-                            GridNodeBase n = gg.GetNode(j, pp);
+                            GridNodeBase n = gg.GetNode(j, row);
 
                             if (n == null)
                             {
