@@ -42,7 +42,7 @@ public class Bullet : MonoBehaviour
         {
             // Hitting the shooter's own hitbox neither damages it nor ends the bullet; any other
             // collider ends it.
-            if ((Object)hitbox != (Object)_owner)
+            if (hitbox != _owner)
             {
                 hitbox.Damage(_damage, _owner);
             }

@@ -38,7 +38,7 @@ public class Chest : MonoBehaviour
     private IEnumerator SpawnRandomLoot()
     {
         // An empty loot array throws here.
-        var randomLoot = _lootPrefabs[(Random.Range(0, _lootPrefabs.Length))];
+        var randomLoot = _lootPrefabs[Random.Range(0, _lootPrefabs.Length)];
         var loot = _container.InstantiatePrefab(randomLoot, transform);
 
         // The loot is created at once but hidden until the opening animation has had time to play.

@@ -79,9 +79,7 @@ public class EnemyMovement : MonoBehaviour
             return;
 
         Vector2 direction = ((Vector2)_path.vectorPath[_currentWaypoint] - _rigidbody2D.position).normalized;
-        Vector2 velocity = direction * _speed;
-
-        _rigidbody2D.velocity = velocity;
+        _rigidbody2D.velocity = direction * _speed;
 
         float distance = Vector2.Distance(_rigidbody2D.position, _path.vectorPath[_currentWaypoint]);
         // Waypoint counts as reached inside _nextWaypointDistance, so a radius larger than node

@@ -21,7 +21,6 @@ public class HealthBar : MonoBehaviour
     private void OnChangeHealth(float newValue)
     {
         // With 30 of 120 health, fill is 0.25.
-        var value = newValue / _health.Max;
-        _hpValue.fillAmount = value;
+        _hpValue.fillAmount = newValue / _health.Max;
     }
 }
