@@ -112,13 +112,13 @@ public class Boss : MonoBehaviour
 
         bool clockwise = false;
 
-        Vector2 playerDirecion = DirectionToPlayer();
+        Vector2 playerDirection = DirectionToPlayer();
 
         // Sweep direction comes from where the player moved during the warning, e.g. player
         // drifting right makes the beam turn clockwise.
-        if(playerDirecion != startDirection)
+        if(playerDirection != startDirection)
         {
-            clockwise = (playerDirecion - startDirection).x > 0;
+            clockwise = (playerDirection - startDirection).x > 0;
         }
 
         while (Time.time < startTime + _laserTime)

@@ -60,9 +60,9 @@ public class LevelGenerator : MonoBehaviour
         }
     }
 
-    private void PlacePart(GameObject prefab, float postion)
+    private void PlacePart(GameObject prefab, float position)
     {
         GameObject level = _container.InstantiatePrefab(prefab, _parent);
-        level.transform.localPosition = new Vector3(postion, 0, 0);
+        level.transform.localPosition = new Vector3(position, 0, 0);
     }
 }
